@@ -9,16 +9,17 @@ namespace DALMERO.Infrastructure.Utility.IO
     /// </summary>
     public class LogonImpersonate : IDisposable
     {
-        [DllImport("advapi32.dll", SetLastError = true)]
+        [DllImport("advapi32", SetLastError = true)]
         private static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword, int dwLogonType, int dwLogonProvider, out IntPtr phToken);
 
-        [DllImport("advapi32.dll", SetLastError = true)]
+        [DllImport("advapi32", SetLastError = true)]
         private static extern bool ImpersonateLoggedOnUser(IntPtr hToken);
 
-        [DllImport("advapi32.dll", SetLastError = true)]
+        [DllImport("advapi32", SetLastError = true)]
         private static extern bool RevertToSelf();
 
-        [DllImport("kernel32.dll", SetLastError = true)]
+        //写 "kernel32" 而非 "kernel32.dll"：Mono 的 dllmap 把 kernel32.dll 指向运行时自身
+        [DllImport("kernel32", SetLastError = true)]
         private static extern bool CloseHandle(IntPtr hObject);
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace DALMERO.Infrastructure.Utility.IO
             public string lpProvider;
         }
 
-        [DllImport("mpr.dll")]
+        [DllImport("mpr")]
         private static extern uint WNetAddConnection2(NetResource lpNetResource, string lpPassword, string lpUsername, uint dwFlags);
 
         /// <summary>
