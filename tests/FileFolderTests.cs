@@ -115,14 +115,11 @@ namespace DALMERO.Utility.Tests
         [InlineData(new byte[] { 0xFF, 0xFE, 0x41, 0x00 }, "Unicode")]
         [InlineData(new byte[] { 0xEF, 0x41, 0x41 }, "Default")]
         [InlineData(new byte[] { 0xFF }, "Default")]
-        [InlineData(null, "Default")]
+        [InlineData(new byte[] { 0x41, 0x42, 0x43 }, "Default")]
         public void GetFileEncoding_ReadsTheByteOrderMark(byte[] content, string encoding)
         {
             string file = dir + "a.txt";
-            if (content != null)
-            {
-                File.WriteAllBytes(file, content);
-            }
+            File.WriteAllBytes(file, content);
             Assert.Same(typeof(Encoding).GetProperty(encoding).GetValue(null), FileFolder.GetFileEncoding(file));
         }
 
