@@ -10,20 +10,8 @@ namespace DALMERO.Utility.Tests
     /// <summary>
     /// FileFolder 与 NetLogs 的测试，在临时文件夹中进行
     /// </summary>
-    public class FileFolderTests : IDisposable
+    public class FileFolderTests : TempFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "dalmero-" + Guid.NewGuid()) + "/";
-
-        public FileFolderTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         private string Make(string name, string text = "abc")
         {
             string path = dir + name;

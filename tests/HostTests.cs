@@ -10,20 +10,8 @@ namespace DALMERO.Utility.Tests
     /// <summary>
     /// 在自己的应用程序域中运行的测试：网络磁盘映射与 ASP.NET 站点
     /// </summary>
-    public class HostTests : IDisposable
+    public class HostTests : TempFolder
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "dalmero-" + Guid.NewGuid()) + "/";
-
-        public HostTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
         /// <summary>
         /// 以 isFileTransform 为 true 的配置文件创建应用程序域
         /// </summary>
