@@ -20,6 +20,17 @@ namespace DALMERO.Utility.Tests
             return path;
         }
 
+        private string ZipWith(string entryName)
+        {
+            string path = dir + "one.zip";
+            using (ZipOutputStream s = new ZipOutputStream(File.Create(path)))
+            {
+                s.PutNextEntry(new ZipEntry(entryName));
+                s.Write(new byte[] { 65 }, 0, 1);
+            }
+            return path;
+        }
+
         [Fact]
         public void CreateDir_MakesEveryFolderButTheFileName()
         {
@@ -122,7 +133,7 @@ namespace DALMERO.Utility.Tests
         }
 
         [Fact]
-        public void PhotoZip_ZipsTheFilesAndUnzipsAFlatZip()
+        public void PhotoZip_ZipsTheFilesAndUnzipsThemUnderThePrefix()
         {
             Make("in/a.txt", "abc");
             Make("in/b.txt", "defgh");
@@ -133,10 +144,15 @@ namespace DALMERO.Utility.Tests
                 Assert.Equal(5, zip.Cast<ZipEntry>().Single(e => e.Name.EndsWith("b.txt")).Size);
             }
 
-            FileFolder.CompressDirectory(dir + "in", dir + "flat.zip");
-            FileFolder.PhotoUnZip(dir + "flat.zip", dir + "out/x_");
+            Make("in/sub/c.txt", "ij");
+            FileFolder.CompressDirectory(dir + "in", dir + "in.zip");
+            FileFolder.PhotoUnZip(dir + "in.zip", dir + "out/x_");
             Assert.Equal("abc", File.ReadAllText(dir + "out/x_a.txt"));
             Assert.Equal("defgh", File.ReadAllText(dir + "out/x_b.txt"));
+            Assert.Equal("ij", File.ReadAllText(dir + "out/x_sub/c.txt"));
+
+            Assert.ThrowsAny<Exception>(() => FileFolder.PhotoUnZip(ZipWith("../up.txt"), dir + "out/"));
+            Assert.False(File.Exists(dir + "up.txt"));
         }
 
         [Fact]
@@ -149,6 +165,9 @@ namespace DALMERO.Utility.Tests
             FileFolder.Extract(dir + "all.zip", dir + "out");
             Assert.Equal("abc", File.ReadAllText(dir + "out/a.txt"));
             Assert.Equal("defgh", File.ReadAllText(dir + "out/sub/b.txt"));
+
+            Assert.ThrowsAny<Exception>(() => FileFolder.Extract(ZipWith("../up.txt"), dir + "out"));
+            Assert.False(File.Exists(dir + "up.txt"));
         }
 
         [Fact]

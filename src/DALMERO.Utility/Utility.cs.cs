@@ -318,8 +318,13 @@ namespace DALMERO.Utility
             ZipEntry theEntry;
             while ((theEntry = s.GetNextEntry()) != null)
             {
-                string directoryName = Path.GetDirectoryName(outFile);
+                string directoryName = Path.GetDirectoryName(outFile + theEntry.Name);
                 string fileName = Path.GetFileName(theEntry.Name);
+                if (!Path.GetFullPath(outFile + theEntry.Name).StartsWith(Path.GetFullPath(outFile), StringComparison.Ordinal))
+                {
+                    s.Close();
+                    throw new Exception("压缩文件中的路径超出输出目录：" + theEntry.Name);
+                }
                 Directory.CreateDirectory(directoryName);
                 if (fileName != String.Empty)
                 {
@@ -432,6 +437,10 @@ namespace DALMERO.Utility
                 ZipEntry entry;
                 while ((entry = s.GetNextEntry()) != null)
                 {
+                    if (!Path.GetFullPath(extractPath + entry.Name).StartsWith(Path.GetFullPath(extractPath), StringComparison.Ordinal))
+                    {
+                        throw new Exception("压缩文件中的路径超出解压目录：" + entry.Name);
+                    }
                     string directoryName = Path.GetDirectoryName(entry.Name);
                     string fileName = Path.GetFileName(entry.Name);
                     if (directoryName.Length > 0)
