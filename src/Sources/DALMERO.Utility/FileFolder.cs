@@ -540,7 +540,7 @@ namespace DALMERO.Utility
             try
             {
 
-                strPath = strPath.Trim().ToString();
+                strPath = strPath.Trim();
                 if (System.IO.Directory.Exists(strPath))
                 {
                     string[] dirList = System.IO.Directory.GetDirectories(strPath);//文件夹列表
