@@ -385,7 +385,7 @@ namespace DALMERO.Utility
             //获取指定目录下的所有文件文件
             var fileNames = Directory.GetFiles(path);
             //获取该目录下的所有下级目录
-            var directoryName = Directory.GetDirectories(path);
+            var directoryNames = Directory.GetDirectories(path);
             //root.Length 根目录长度
             string folder = path.Replace(root, "");
             //folder 文件虚拟目录
@@ -410,7 +410,7 @@ namespace DALMERO.Utility
             }
 
             // 文件遍历完毕之后递归压缩文件夹
-            foreach (string directory in directoryName)
+            foreach (string directory in directoryNames)
             {
                 ZipEntry entry = new ZipEntry(directory.Replace(root, "").Replace("//", "/") + "/");
                 s.PutNextEntry(entry);
